@@ -1,0 +1,100 @@
+namespace MellaVio.Common.Util
+{
+	using System;
+	using System.Runtime.InteropServices;
+
+	public class NetUtil
+	{
+		/// Member variables
+		public static bool NetFailed = false;
+
+		// connection check
+		[DllImport("wininet.dll")]
+		private extern static bool InternetGetConnectedState(out int Description, int ReservedValue);
+
+		public NetUtil()
+		{}
+
+		/// <summary>
+		/// <param name="val"> value to check</param>
+		/// <param name="min"> minimum (inclusive)</param>
+		/// <param name="max"> maximum (inclusive)</param>
+		/// </summary>
+		static private bool MinMax(int val, int min, int max)
+		{
+			return (val >= min && val <= max);
+		}
+
+		/// <summary>
+		/// <param name="strarr"> string array to check</param>
+		/// <param name="maxstring"> Maximum strlen of string to check</param>
+		/// </summary>
+		public static bool ValidEmail(string[] strarr, int maxstring)
+		{
+			bool Valid = true;
+			foreach( string str in strarr )
+			{
+				if( !ValidEmail(str, maxstring) )
+				{
+					Valid = false;
+					break;
+				}
+			}
+			return Valid;
+		}
+
+		/// <summary>
+		/// <param name="str"> string to check</param>
+		/// <param name="maxstring"> Maximum strlen of string to check</param>
+		/// </summary>
+		public static bool ValidEmail(string str, int maxstring)
+		{
+			bool Valid = false;
+
+			if( MinMax(str.Length, 3, maxstring) )
+			{
+				int atpos = str.IndexOf('@');
+				if( MinMax(atpos, 1, str.Length - 1) )
+				{
+					int count = 0;
+					char qq = '.';
+					bool isEmail = true;
+					bool isDot = false;
+					System.CharEnumerator ce = str.GetEnumerator();
+					while( ce.MoveNext() )
+					{
+						qq = ce.Current;
+
+						if( qq == '@' )
+						{
+							count++;
+							isEmail = false;
+							if( count > 1 )
+							{Valid = false; break;}
+						}
+						if( !( Char.IsLetterOrDigit(qq) || qq.Equals('@') || 
+							(!isDot && qq.Equals('.')) || (!isEmail && qq.Equals('-')) || (isEmail && qq.Equals('_'))
+							) || Char.IsWhiteSpace(qq) )
+						{
+							Valid = false;
+							break;
+						}
+						isDot = qq.Equals('.');
+						Valid = true;
+					}
+					if( Valid )
+					{
+						Valid = !qq.Equals('.');
+					}
+				}
+			}
+			return Valid;
+		}
+
+		public static bool IsInternetConnected()
+		{
+			int connDesc; // must have
+			return InternetGetConnectedState(out connDesc, 0);
+		}
+	}
+}
