@@ -32,7 +32,7 @@ namespace MellaVio.Common.Util.IPMonitor
 		string _EmailSubject;
 		string _SMTPServerAddress;
 		string _ExternalIP;
-		int _SMTPTimeout, _SMTPPort, _PollingMinutes;
+		int _SMTPTimeout = DefaultSMTPTimeout, _SMTPPort = DefaultSMTPPort, _PollingMinutes = DefaultPollingMinutes;
 		bool _SMTPEnableSSL;
 		// for email server authentication
 		string _UserID, _Password;
@@ -111,6 +111,7 @@ namespace MellaVio.Common.Util.IPMonitor
 		[Description("Email server login password.")]
 		[Editor(typeof(PasswordUITypeEditor), typeof(UITypeEditor))]
 		[TypeConverter(typeof(PasswordTypeConverter))]
+		[PasswordPropertyText(true)]
 		public string UIPassword { get { if( _Password.Length != 0 ) return Decode(_Password);
 			return string.Empty;} set {_Password = value.Length == 0 ? string.Empty : Encode(value);} }
 		

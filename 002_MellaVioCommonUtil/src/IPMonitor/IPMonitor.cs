@@ -53,6 +53,7 @@ namespace MellaVio.Common.Util.IPMonitor
 						client.Timeout = config.SMTPTimeout * 1000;
 						client.Port = config.SMTPPort;
 						client.EnableSsl = config.SMTPEnableSSL;
+						client.Credentials = new NetworkCredential(config.UIUserID, config.UIPassword);
 						client.SendCompleted += new SendCompletedEventHandler(SmtpClient_SendCompleted);
 						client.Send(message);
 						client.SendCompleted -= new SendCompletedEventHandler(SmtpClient_SendCompleted);
