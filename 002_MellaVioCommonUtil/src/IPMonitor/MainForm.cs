@@ -47,7 +47,8 @@ namespace MellaVio.Common.Util.IPMonitor
 			checkOnly = Array.IndexOf(args, "/check") >= 0;
 			if( checkOnly )
 				ipMonitor.CheckIP();
-			propertyGrid.SelectedObject = ipMonitor.config;
+			else
+				propertyGrid.SelectedObject = ipMonitor.config;
 		}
 
 		private void MainForm_Load(object sender, EventArgs e)
