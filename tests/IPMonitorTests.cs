@@ -31,20 +31,37 @@ namespace MellaVio.Common.Util.IPMonitor.Tests
 			return doc.DocumentElement.GetAttribute("ExternalIP");
 		}
 
+		internal static int FreePort()
+		{
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			return port;
+		}
+
 		[Fact]
-		public void CheckIPSavesTheNewAddressAndMailsItOnce()
+		public void CheckIPSavesTheNewAddressOnceItIsMailed()
 		{
 			SmtpListener smtp = new SmtpListener();
 			string folder = NewAppDataPath();
 			IPMonitor monitor = new IPMonitor();
 			monitor.GetConfig();
-			monitor.config.QueryURL = new QueryService().Url;
+			monitor.config.QueryURL = "http://127.0.0.1:" + FreePort() + "/";
 			monitor.config.UISMTPServerAddress = "127.0.0.1";
-			monitor.config.SMTPPort = smtp.Port;
+			monitor.config.SMTPPort = FreePort();
 			monitor.config.ToEmail = "one@somewhere.com;two@elsewhere.com";
 			monitor.config.UIUserID = "monitor";
 			monitor.config.UIPassword = "secret";
 
+			// no Query URL service, then no SMTP server: nothing changes, so that the next check mails the address
+			monitor.CheckIP();
+			monitor.config.QueryURL = new QueryService().Url;
+			monitor.CheckIP();
+			Assert.Null(monitor.config.ExternalIP);
+			Assert.False(File.Exists(Path.Combine(folder, IPMonitor.CONFIGFILE)));
+
+			monitor.config.SMTPPort = smtp.Port;
 			monitor.CheckIP();
 			Assert.Equal("10.1.2.3", monitor.config.ExternalIP);
 			Assert.Equal("10.1.2.3", SavedExternalIP(folder));
@@ -112,10 +129,7 @@ namespace MellaVio.Common.Util.IPMonitor.Tests
 
 		public QueryService()
 		{
-			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			Url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
-			free.Stop();
+			Url = "http://127.0.0.1:" + IPMonitorTests.FreePort() + "/";
 			listener.Prefixes.Add(Url);
 			listener.Start();
 			listener.BeginGetContext(Answer, null);

@@ -27,6 +27,7 @@ namespace MellaVio.Common.Util.Tests
 			Assert.False(NetUtil.ValidEmail("someone@somewhere..com", 80));
 			Assert.False(NetUtil.ValidEmail("some one@somewhere.com", 80));
 			Assert.False(NetUtil.ValidEmail("@somewhere.com", 80));
+			Assert.False(NetUtil.ValidEmail("someone@", 80));
 			Assert.False(NetUtil.ValidEmail("someone@somewhere.com", 20));
 			Assert.True(NetUtil.ValidEmail(new string[] { "one@somewhere.com", "two@elsewhere.com" }, 80));
 			Assert.False(NetUtil.ValidEmail(new string[] { "one@somewhere.com", "two@@elsewhere.com" }, 80));

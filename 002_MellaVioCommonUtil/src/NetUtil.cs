@@ -54,7 +54,7 @@ namespace MellaVio.Common.Util
 			if( MinMax(str.Length, 3, maxstring) )
 			{
 				int atpos = str.IndexOf('@');
-				if( MinMax(atpos, 1, str.Length - 1) )
+				if( MinMax(atpos, 1, str.Length - 2) )
 				{
 					int count = 0;
 					char qq = '.';

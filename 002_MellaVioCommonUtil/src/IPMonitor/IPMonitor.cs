@@ -28,10 +28,10 @@ namespace MellaVio.Common.Util.IPMonitor
 		/// <summary>
 		/// Send the notification e-mail with the current external IP address.
 		/// </summary>
-		/// <returns>always false</returns>
+		/// <returns>false when sending the e-mail failed</returns>
 		private bool SendMail()
 		{
-			bool bResult = false;
+			bool bResult = true;
 			if( config != null && NetUtil.ValidEmail(config.FromEmail, MAX_EMAILADDRESS) )
 			{
 				string [] ToArr = config.ToEmail.Split(";,".ToCharArray());
@@ -61,6 +61,7 @@ namespace MellaVio.Common.Util.IPMonitor
 					catch(Exception e)
 					{
 						evtLog.Log("Send e-mail error: " + e.Message);
+						bResult = false;
 					}
 					finally
 					{
@@ -82,19 +83,36 @@ namespace MellaVio.Common.Util.IPMonitor
 
 		/// <summary>
 		/// Check current ip.
-		/// If it is changed, update config data and write it to file.
+		/// If it is changed, update config data and write it to file,
+		/// unless the notification e-mail failed: then the next check sends it again.
 		/// </summary>
 		public void CheckIP()
 		{
 			if( config != null && config.QueryURL.Length > 0 )
 			{
-				string IP = GetIP(config.QueryURL);
+				string IP;
+				try
+				{
+					IP = GetIP(config.QueryURL);
+				}
+				catch( WebException e )
+				{
+					evtLog.Log("Query IP error: " + e.Message);
+					return;
+				}
 				if( IP != config.ExternalIP )
 				{
 					evtLog.Log("External IP address changed to: " + IP);
+					string reportedIP = config.ExternalIP;
 					config.ExternalIP = IP;
-					SendMail();
-					SetConfig();
+					if( SendMail() )
+					{
+						SetConfig();
+					}
+					else
+					{
+						config.ExternalIP = reportedIP;
+					}
 				}
 			}
 		}
