@@ -57,34 +57,34 @@ namespace MellaVio.Common.Util
 				if( MinMax(atpos, 1, str.Length - 2) )
 				{
 					int count = 0;
-					char qq = '.';
-					bool isEmail = true;
+					char ch = '.';
+					bool inLocalPart = true;
 					bool isDot = false;
 					System.CharEnumerator ce = str.GetEnumerator();
 					while( ce.MoveNext() )
 					{
-						qq = ce.Current;
+						ch = ce.Current;
 
-						if( qq == '@' )
+						if( ch == '@' )
 						{
 							count++;
-							isEmail = false;
+							inLocalPart = false;
 							if( count > 1 )
 							{Valid = false; break;}
 						}
-						if( !( Char.IsLetterOrDigit(qq) || qq.Equals('@') || 
-							(!isDot && qq.Equals('.')) || (!isEmail && qq.Equals('-')) || (isEmail && qq.Equals('_'))
-							) || Char.IsWhiteSpace(qq) )
+						if( !( Char.IsLetterOrDigit(ch) || ch.Equals('@') || 
+							(!isDot && ch.Equals('.')) || (!inLocalPart && ch.Equals('-')) || (inLocalPart && ch.Equals('_'))
+							) || Char.IsWhiteSpace(ch) )
 						{
 							Valid = false;
 							break;
 						}
-						isDot = qq.Equals('.');
+						isDot = ch.Equals('.');
 						Valid = true;
 					}
 					if( Valid )
 					{
-						Valid = !qq.Equals('.');
+						Valid = !ch.Equals('.');
 					}
 				}
 			}
