@@ -137,7 +137,7 @@ namespace MellaVio.Common.Util.IPMonitor
 			_SMTPServerAddress = Encode(Configuration.DefaultSMTPServerAddress);
 			_SMTPPort = Configuration.DefaultSMTPPort;
 			_SMTPTimeout = Configuration.DefaultSMTPTimeout;
-			_SMTPEnableSSL = false;
+			_SMTPEnableSSL = Configuration.DefaultSMTPSSL;
 			_PollingMinutes = Configuration.DefaultPollingMinutes;
 			_UserID = Encode(Configuration.DefaultUserID);
 			_Password = Encode(Configuration.DefaultPassword);
