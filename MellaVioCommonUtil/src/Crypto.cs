@@ -14,7 +14,7 @@ namespace MellaVio.Common.Util
 		private static string saltValue = "<salt-value>";
 
 		// The hash algorithm is used in generating Password.
-		private static string hashAlgorithm = "SHA1"; // original: SHA1
+		private static string hashAlgorithm = "SHA1";
 
 		// The number of iterations used in generating Password.
 		// One or two iterations should be enough.
